@@ -1,0 +1,650 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KPnOrdenBD.ServiceReference;
+using KactusDiscovery;
+
+namespace KPnOrdenBD
+{
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ProgId("KPnOrdenBD.KPnOrden")]
+    [Guid("E9B07DF1-7B37-4B72-85EA-06876DE7BEAC")]
+    public class KPnOrden : IKPnOrden, Midas.IAppServer, IDisposable
+    {
+
+        private IKPnOrdenWCF com;
+
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
+        #region Delphi Code
+
+        /// <summary>
+        /// Sends the delta to the service. A CommunicationException or TimeoutException leads to
+        /// one reconnect and one retry. A failure of the retry is not caught here and reaches the
+        /// COM caller as thrown.
+        /// </summary>
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
+        {
+            object rtncom;
+            object rtncom2;
+            object rtncom3;
+
+            try
+            {
+                rtncom = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                // A null result is returned as DBNull so the COM client gets a null variant
+                // instead of an empty one.
+                if (rtncom == null)
+                { return DBNull.Value; }
+                return rtncom;
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                // Rebuilds the channel and replays the last login before the retry. ErrorCount and
+                // OwnerData are then taken from the second call.
+                InicializaServer();
+                rtncom2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (rtncom2 == null)
+                { return DBNull.Value; }
+                return rtncom2;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                rtncom3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (rtncom3 == null)
+                { return DBNull.Value; }
+                return rtncom3;
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Reads records for a provider. Null CommandText and DBNull Params are normalised before
+        /// the call, because the service contract takes a string and an object[].
+        /// </summary>
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            if (Params is System.DBNull)
+            {
+                // A DBNull Params becomes "" and then ends up as the single element of a one-item
+                // array, so the service always receives an array.
+                Params = "";
+            }
+
+            object[] pDataIn;
+            if ((Params is object[]) && (!(Params is System.DBNull)))
+            {
+                pDataIn = (object[])Params;
+            }
+            else
+            {
+                pDataIn = new object[1];
+                pDataIn[0] = Params;
+            }
+
+           
+            object Valrtn;
+            object Valrtn2;
+            object Valrtn3;
+
+
+
+            try
+            {
+                Valrtn = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
+                // Params is reset to "" after every successful call. The array changed by the
+                // service is never handed back to the caller.
+                Params = "";
+                return Valrtn;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+                
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                Valrtn2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
+                Params = "";
+
+                return Valrtn2;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                Valrtn3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
+                Params = "";
+
+                return Valrtn3;
+
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Cast happens outside the try, so a Data that is neither DBNull nor object[] reaches the
+        /// caller as InvalidCastException, not COMException. DBNull is sent as a one-element array
+        /// holding "".
+        /// </summary>
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] pDataIn;
+            if (!(Data is System.DBNull))
+            {
+                pDataIn = (object[])Data;
+            }
+            else
+            {
+                pDataIn = new object[1];
+                pDataIn[0] = "";
+            }
+
+            try
+            {
+                return com.AS_DataRequest(ProviderName, pDataIn);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, pDataIn);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            
+            try
+            {
+                return com.AS_GetProviderNames();
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+
+        public object AS_GetParams(string ProviderName, ref Object OwnerData)
+        {
+            
+
+            try
+            {
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref Object OwnerData)
+        {
+            
+
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType,  ref OwnerData);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+
+        /// <summary>
+        /// No reconnect in this method. A communication failure is reported directly with its own
+        /// message.
+        /// </summary>
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref Object OwnerData)
+        {
+
+            try
+            {
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.Message);
+                
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+
+
+
+        /// <summary>
+        /// Sign-in. The input is stored before the cast so InicializaServer can replay the same
+        /// login after a reconnect. Input that is not object[] ends in a COMException.
+        /// </summary>
+        public int ProgramLogin(object p_data_in, out Object p_data_out, out string p_txtError)
+        {
+
+            try
+            {
+                g_data_in = p_data_in;
+                object[] pDataIn = (object[])p_data_in;
+                object[] pDataOut;
+                
+                int retval = com.ProgramLogin (pDataIn, out pDataOut, out p_txtError);
+                p_data_out = pDataOut;
+                return retval;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (TimeoutException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.Message);
+            }
+        }
+
+       
+        /// <summary>
+        /// A DBNull input is sent as a one-element array holding "". Any other non-array input
+        /// fails the cast outside the try and escapes as InvalidCastException.
+        /// </summary>
+        public int Generic(object pDataIN, out Object pDataOUT)
+        {
+            object[] pDataIn;
+
+            if (pDataIN is System.DBNull)
+            {
+                pDataIn = new System.Object[1];
+                pDataIn[0] = "";
+            }
+            else
+            {
+                pDataIn = (object[])pDataIN;
+            }
+
+            try
+            {
+                object[] rpDataOut;
+                int retval = com.Generic(pDataIn, out rpDataOut);
+                pDataOUT = rpDataOut;
+                return retval;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                DateTime retval =com.BuscarFechaServidor();
+                return retval;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] arr = (object[])pArrPrograma;               
+                object[] rpDataOut;
+                com.BuscarPathProgramaArreglo(arr, pStParams, pStTipUsua, pStCodUsua, out rpDataOut);
+                pDataOUT = rpDataOut;
+                       
+            
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] pDataIn = (object[])pDataIN;
+                int retval = com.GenerarRMT(pDataIn);
+                return retval;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+
+
+        public void AsignaEmpresa(object pDataIN)
+        {            
+            try
+            {
+                object[] pDataIn = (object[])pDataIN;
+                com.AsignaEmpresa(pDataIn);
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+
+
+
+
+        /// <summary>
+        /// Runs SQL on the service. On a communication failure or timeout it reconnects once and
+        /// repeats the call with the same input. pStError comes from whichever call completed.
+        /// </summary>
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+
+            object[] pDataO, pDataO2, pDataO3;
+            int retval;
+            object[] pDataI, pDataI2, pDataI3;
+            int retval2;
+            int retval3;
+
+            try
+            {
+                // The cast is inside the try, so input that is not object[] falls to the general
+                // handler and becomes a COMException.
+                pDataI = (object[])pDataIN;                
+                retval = com.EjecutarSQL(pDataI, out pDataO, out pStError);
+
+
+                pDataOUT = pDataO;
+                return retval;
+
+            }
+            catch (FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+
+                pDataI2 = (object[])pDataIN;                
+                retval2 = com.EjecutarSQL(pDataI2, out pDataO2, out pStError);
+                pDataOUT = pDataO2;
+                return retval2;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+
+
+                pDataI3 = (object[])pDataIN;                
+                retval3 = com.EjecutarSQL(pDataI3, out pDataO3, out pStError);
+
+                pDataOUT = pDataO3;
+                return retval3;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        #endregion
+
+        #region New COM Code
+
+        /// <summary>
+        /// The two values are kept so InicializaServer can build an identical channel later. This
+        /// must be called before any other member, since every call goes through com.
+        /// </summary>
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+            // Replaces the channel reference. Any channel held before is not closed here.
+            com = new ServiceWrapper<KPnOrdenBD.ServiceReference.IKPnOrdenWCF>(valueA, valueB).Channel;
+        }
+
+        /// <summary>
+        /// Reconnect step: new channel, then the stored login is replayed. Requires an earlier
+        /// ProgramLogin, since g_data_in is only set there. A login result of 1 is treated as
+        /// failure and raised with the service's error text.
+        /// </summary>
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            {
+                throw new COMException(g_Txterror);
+            }
+        }
+
+        private void OnChannelFaulted(Object sender, EventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// A faulted channel is aborted, because Close on a faulted channel throws. Nothing happens
+        /// if Set_Appserver was never called.
+        /// </summary>
+        public void Dispose()
+        {
+            if (com != null)
+            {
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                {
+                    ((IClientChannel)com).Abort();
+                }
+                else
+                {
+                    ((System.ServiceModel.ICommunicationObject)(((IClientChannel)(com)))).Close();
+                }
+            }
+        }
+        #endregion
+    }
+}
