@@ -25,15 +25,15 @@ namespace KPnOrdenBD
         #region Delphi Code
 
         /// <summary>
-        /// Sends the delta to the service. A CommunicationException or TimeoutException leads to
-        /// one reconnect and one retry. A failure of the retry is not caught here and reaches the
-        /// COM caller as thrown.
+        /// Sends the delta to the service. A CommunicationException leads to one reconnect and one
+        /// retry. A failure of the retry is not caught here and reaches the COM caller as thrown.
+        /// A TimeoutException leads to a reconnect but no retry, since the service may already
+        /// have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
             object rtncom;
             object rtncom2;
-            object rtncom3;
 
             try
             {
@@ -58,14 +58,10 @@ namespace KPnOrdenBD
                 { return DBNull.Value; }
                 return rtncom2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                rtncom3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (rtncom3 == null)
-                { return DBNull.Value; }
-                return rtncom3;
-
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -335,13 +331,13 @@ namespace KPnOrdenBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -538,17 +534,17 @@ namespace KPnOrdenBD
 
 
         /// <summary>
-        /// Runs SQL on the service. On a communication failure or timeout it reconnects once and
-        /// repeats the call with the same input. pStError comes from whichever call completed.
+        /// Runs SQL on the service. On a communication failure it reconnects once and repeats the
+        /// call with the same input. pStError comes from whichever call completed. On a timeout it
+        /// reconnects but does not repeat the call, since the service may already have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
 
-            object[] pDataO, pDataO2, pDataO3;
+            object[] pDataO, pDataO2;
             int retval;
-            object[] pDataI, pDataI2, pDataI3;
+            object[] pDataI, pDataI2;
             int retval2;
-            int retval3;
 
             try
             {
@@ -575,16 +571,10 @@ namespace KPnOrdenBD
                 pDataOUT = pDataO2;
                 return retval2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-
-
-                pDataI3 = (object[])pDataIN;                
-                retval3 = com.EjecutarSQL(pDataI3, out pDataO3, out pStError);
-
-                pDataOUT = pDataO3;
-                return retval3;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -604,7 +594,11 @@ namespace KPnOrdenBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel reference. Any channel held before is not closed here.
+            // Aborts any channel held before, then replaces the channel reference.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KPnOrdenBD.ServiceReference.IKPnOrdenWCF>(valueA, valueB).Channel;
         }
 

@@ -69,6 +69,9 @@ namespace KPnOrdenBD.Tests
             Assert.Equal(new object[] { "ana" }, (object[])datos);
             Assert.Equal(1, g_orden.ProgramLogin(new object[] { "", "clave" }, out datos, out error));
             Assert.Equal("Usuario requerido", error);
+            // A sign-in that times out after a restart is a failure, not a success.
+            Reiniciar();
+            Assert.Equal(1, g_orden.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
         }
 
         [Fact]
@@ -110,6 +113,10 @@ namespace KPnOrdenBD.Tests
             object paquete = g_orden.AS_GetRecords("T_ORIGEN", -1, out recs, 0, null, ref param, ref dueno);
             Assert.Equal(DBNull.Value, g_orden.AS_ApplyUpdates("T_DESTINO", paquete, 0, out errores, ref dueno));
             Assert.Equal(0, errores);
+            Assert.Equal(2, Sql("select * from T_DESTINO").Length);
+            // After a timeout the delta is not sent again: the service may already have applied it.
+            Reiniciar();
+            Assert.Contains(Inactividad, Assert.Throws<COMException>(() => g_orden.AS_ApplyUpdates("T_DESTINO", paquete, 0, out errores, ref dueno)).Message);
             Assert.Equal(2, Sql("select * from T_DESTINO").Length);
         }
 
@@ -181,8 +188,10 @@ namespace KPnOrdenBD.Tests
             object dueno = null;
             g_orden.AS_GetRecords("T_RECONEXION", -1, out recs, 0, null, ref param, ref dueno);
             Reiniciar();
-            Sql("insert into T_RECONEXION values ('Pedro')");
-            Assert.Single(Sql("select * from T_RECONEXION"));
+            object datos;
+            string error;
+            Assert.Contains(Inactividad, Assert.Throws<COMException>(() => g_orden.EjecutarSQL(new object[] { "insert into T_RECONEXION values ('Pedro')" }, out datos, out error)).Message);
+            Assert.Empty(Sql("select * from T_RECONEXION"));
         }
 
         [Fact]
