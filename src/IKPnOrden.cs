@@ -9,7 +9,7 @@ namespace KPnOrdenBD
     public interface IKPnOrden
     {
         // for comunication must be added
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         /// <summary>
         /// Its input is kept and replayed automatically when a member reconnects.

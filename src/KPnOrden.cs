@@ -18,8 +18,8 @@ namespace KPnOrdenBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #region Delphi Code
@@ -590,16 +590,16 @@ namespace KPnOrdenBD
         /// The two values are kept so InicializaServer can build an identical channel later. This
         /// must be called before any other member, since every call goes through com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
             // Aborts any channel held before, then replaces the channel reference.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KPnOrdenBD.ServiceReference.IKPnOrdenWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KPnOrdenBD.ServiceReference.IKPnOrdenWCF>(pStServidor, pStPuerto).Channel;
         }
 
         /// <summary>
@@ -609,7 +609,7 @@ namespace KPnOrdenBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);

@@ -8,17 +8,17 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// The channel to net.tcp://{valueA}:{valueB}/{name of T}.
+        /// The channel to net.tcp://{pStServidor}:{pStPuerto}/{name of T}.
         /// </summary>
         public T Channel { get; private set; }
 
         /// <summary>
-        /// valueA is the host of the application server and valueB its port.
+        /// pStServidor is the host of the application server and pStPuerto its port.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
         }
     }
