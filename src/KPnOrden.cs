@@ -33,7 +33,6 @@ namespace KPnOrdenBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
             object rtncom;
-            object rtncom2;
 
             try
             {
@@ -53,10 +52,10 @@ namespace KPnOrdenBD
                 // Rebuilds the channel and replays the last login before the retry. ErrorCount and
                 // OwnerData are then taken from the second call.
                 InicializaServer();
-                rtncom2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (rtncom2 == null)
+                rtncom = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (rtncom == null)
                 { return DBNull.Value; }
-                return rtncom2;
+                return rtncom;
             }
             catch (TimeoutException ex)
             {
@@ -99,8 +98,6 @@ namespace KPnOrdenBD
 
            
             object Valrtn;
-            object Valrtn2;
-            object Valrtn3;
 
 
 
@@ -121,18 +118,18 @@ namespace KPnOrdenBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                Valrtn2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
+                Valrtn = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
                 Params = "";
 
-                return Valrtn2;
+                return Valrtn;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Valrtn3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
+                Valrtn = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pDataIn, ref OwnerData);
                 Params = "";
 
-                return Valrtn3;
+                return Valrtn;
 
             }
             catch (Exception ex)
@@ -395,8 +392,7 @@ namespace KPnOrdenBD
         {
             try
             {
-                DateTime retval =com.BuscarFechaServidor();
-                return retval;
+                return com.BuscarFechaServidor();
 
             }
             catch (FaultException ex)
@@ -478,9 +474,7 @@ namespace KPnOrdenBD
         {
             try
             {
-                object[] pDataIn = (object[])pDataIN;
-                int retval = com.GenerarRMT(pDataIn);
-                return retval;
+                return com.GenerarRMT((object[])pDataIN);
 
             }
             catch (FaultException ex)
@@ -507,8 +501,7 @@ namespace KPnOrdenBD
         {            
             try
             {
-                object[] pDataIn = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIn);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (FaultException ex)
@@ -541,10 +534,9 @@ namespace KPnOrdenBD
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
 
-            object[] pDataO, pDataO2;
+            object[] pDataO;
             int retval;
-            object[] pDataI, pDataI2;
-            int retval2;
+            object[] pDataI;
 
             try
             {
@@ -566,10 +558,10 @@ namespace KPnOrdenBD
             {
                 InicializaServer();
 
-                pDataI2 = (object[])pDataIN;                
-                retval2 = com.EjecutarSQL(pDataI2, out pDataO2, out pStError);
-                pDataOUT = pDataO2;
-                return retval2;
+                pDataI = (object[])pDataIN;                
+                retval = com.EjecutarSQL(pDataI, out pDataO, out pStError);
+                pDataOUT = pDataO;
+                return retval;
             }
             catch (TimeoutException ex)
             {
@@ -635,7 +627,7 @@ namespace KPnOrdenBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)(((IClientChannel)(com)))).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
